@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ObjectiveHelperScript : MonoBehaviour
+{
+    public void DestorySelf()
+    {
+        Destroy(gameObject);
+    }
+
+}
