@@ -30,7 +30,7 @@ public class AnalyticsManager : MonoBehaviour {
         FirebaseAnalytics.LogEvent (eventName, paramName, value);
     }
 
-    public static void LogEventString (string eventName, string paramName, string value) {
+    public static void LogEventString (string eventName, string paramName = null, string value = null) {
         FirebaseAnalytics.LogEvent (eventName, paramName, value);
     }
     public static void LogEventInt (string eventName, string paramName, int value) {
