@@ -220,6 +220,15 @@ public class AdmobService : MonoBehaviour, GoogleMobileAds.Common.IRewardBasedVi
         }
     }
     
+    /// <summary>
+    /// For the keep-playing (1) and double-coins (2) buttons: sets adCode, then shows the ad.
+    /// </summary>
+    public void ShowRewardAd(int code)
+    {
+        adCode = code;
+        ShowRewardAd();
+    }
+
     //Event for getting Rewarded , and giving reward
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
     {

@@ -1079,6 +1079,7 @@ public class GameManager : MonoBehaviour
         // Needs currentRun; on the first call from Start it is only set if RunReport was given a
         // value beforehand.
         currentRun.collectedInZone = 0;
+        currentRun.didBoostInZone = false;
     }
 
     private bool CanGoNextZone()

@@ -196,9 +196,9 @@ public class Goal
       
          case ObjectiveType.ReachZoneWithoutBoosting:
             
-            // Needs currentDifficulty of at least target + 1, e.g. 4 for target 3, and no boost
+            // Needs currentDifficulty of at least target - 1, e.g. 2 for zone 3, and no boost
             // anywhere in this run.
-            if ( !GameManager.instance.currentRun.didBoost && GameManager.instance.currentDifficulty-1 >= target&& !alreadyDone)
+            if ( !GameManager.instance.currentRun.didBoost && GameManager.instance.currentDifficulty >= target - 1&& !alreadyDone)
             {
                obtained = true;
                Complete();
@@ -315,7 +315,7 @@ public class Goal
                text = "Reach Zone " + target + " Without boosting";
                break;  
             case ObjectiveType.CompleteZoneWithoutBoosting:
-               text = "Don’t Boost in Zone " + target;
+               text = "Don’t Boost in Zone " + zone;
                break;
          default:
             break;

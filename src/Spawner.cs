@@ -30,8 +30,7 @@ public class Spawner : MonoBehaviour
 
         if (!gm.debug)
         {
-            // The top value is excluded, so the last prefab in scoreables is never picked.
-            GameObject go               = Instantiate(scoreables[Random.Range(0, scoreables.Length - 1)]);
+            GameObject go               = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
             go.transform.position       = GetRandomSpawnPoint();
 
             ObstacleScript script       = go.GetComponent<ObstacleScript>();
@@ -65,7 +64,7 @@ public class Spawner : MonoBehaviour
 
         if (!gm.debug)
         {
-            GameObject go           = Instantiate(scoreables[Random.Range(0, scoreables.Length - 1)]);
+            GameObject go           = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
             go.transform.position   = GetRandomSpawnPoint();
 
             ObstacleScript script   = go.GetComponent<ObstacleScript>();
@@ -122,7 +121,7 @@ public class Spawner : MonoBehaviour
 
 		if (!gm.debug)
 		{
-			GameObject go			= Instantiate(scoreables[Random.Range(0, scoreables.Length - 1)]);
+			GameObject go			= Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
 			// This uses the box between the first two children, not the listed spawn points, so
 			// the other spawner is not taken into account.
 			go.transform.position	= GetRandPos();
