@@ -180,8 +180,13 @@ namespace UnityEngine
                 invokes.Remove(inv);
                 if (!inv.mb.destroyed) Call(inv.mb, inv.method);
             }
+            // Each waiting coroutine is queued again as it is checked, so they resume in the order they last yielded.
             foreach (Coroutine c in coroutines.ToList())
-                if (!c.stopped && c.lastStepFrame != Time.frameCount && Ready(c)) Step(c);
+            {
+                if (c.stopped || c.lastStepFrame == Time.frameCount) continue;
+                Requeue(c);
+                if (Ready(c)) Step(c);
+            }
             Input.down = Input.up = false;
             foreach (var d in destroys.Where(d => d.at <= Time.time).ToList())
             {
@@ -519,6 +524,12 @@ namespace UnityEngine
             }
         }
 
+        static void Requeue(Coroutine c)
+        {
+            coroutines.Remove(c);
+            coroutines.Add(c);
+        }
+
         static bool Ready(Coroutine c)
         {
             try
@@ -552,6 +563,7 @@ namespace UnityEngine
                 coroutines.Remove(c);
                 return;
             }
+            Requeue(c);
             switch (c.routine.Current)
             {
                 case WaitForSeconds w:
