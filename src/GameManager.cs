@@ -369,10 +369,10 @@ public class GameManager : MonoBehaviour
     private IEnumerator ModifyScoreForTime(float time, float amount)
     {
         scoreMultiplierActive = true;
-        scoreModifier += amount;
+        scoreModifier *= amount;
 
         yield return new WaitForSeconds(time);
-        // Resets to 1 instead of subtracting, so overlapping multipliers all end when the first
+        // Resets to 1 instead of dividing, so overlapping multipliers all end when the first
         // one expires.
         scoreModifier = 1;
         scoreMultiplierActive = false;
