@@ -62,14 +62,11 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static bool down, up, held;
+        internal static bool down;
         internal static Vector3 pointer;
         internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
-        public static Vector3 mousePosition { get { return pointer; } }
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-        public static bool GetMouseButton(int button) { return button == 0 && held; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
     }
 
@@ -151,7 +148,7 @@ namespace UnityEngine
             scenes.Clear();
             Errors.Clear();
             Input.keys.Clear();
-            Input.down = Input.up = Input.held = pressPending = releasePending = false;
+            Input.down = pressPending = releasePending = false;
             pendingScene = null;
             sceneIndex = -1;
             Time.Reset();
@@ -187,7 +184,7 @@ namespace UnityEngine
                 Requeue(c);
                 if (Ready(c)) Step(c);
             }
-            Input.down = Input.up = false;
+            Input.down = false;
             foreach (var d in destroys.Where(d => d.at <= Time.time).ToList())
             {
                 destroys.Remove(d);
@@ -633,7 +630,7 @@ namespace UnityEngine
             if (pressPending)
             {
                 pressPending = false;
-                Input.down = Input.held = true;
+                Input.down = true;
                 Camera cam = Camera.main;
                 Vector2 world = cam ? (Vector2)cam.ScreenToWorldPoint(Input.pointer) : (Vector2)Input.pointer;
                 BoxCollider2D hit = Colliders().Where(c => Contains(c, world)).OrderBy(c => c.transform.position.z).ThenBy(c => c.id).FirstOrDefault();
@@ -642,8 +639,7 @@ namespace UnityEngine
             }
             if (releasePending)
             {
-                releasePending = Input.held = false;
-                Input.up = true;
+                releasePending = false;
                 if (pressed) SendMouse("OnMouseUp");
                 pressed = null;
             }

@@ -60,13 +60,8 @@ namespace UnityEngine
 
         public static int GetInt(string key)
         {
-            return GetInt(key, 0);
-        }
-
-        public static int GetInt(string key, int defaultValue)
-        {
             int value;
-            return Values().TryGetValue(key, out value) ? value : defaultValue;
+            return Values().TryGetValue(key, out value) ? value : 0;
         }
 
         public static void SetInt(string key, int value)
@@ -75,18 +70,7 @@ namespace UnityEngine
             Save();
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values().ContainsKey(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values().Clear();
-            Save();
-        }
-
-        public static void Save()
+        private static void Save()
         {
             Dictionary<string, int> current = Values();
             StringBuilder text = new StringBuilder();

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static Vector2 down { get { return new Vector2(0f, -1f); } }
         public static Vector2 left { get { return new Vector2(-1f, 0f); } }
         public static Vector2 right { get { return new Vector2(1f, 0f); } }
-        public static Vector2 zero { get { return new Vector2(0f, 0f); } }
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
 
         public float magnitude
@@ -115,9 +114,6 @@ namespace UnityEngine
 
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
-        public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-        public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
 
         public float magnitude
         {
@@ -204,11 +200,9 @@ namespace UnityEngine
         }
 
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
         public static Color yellow { get { return new Color(1f, 0.92f, 0.016f, 1f); } }
-        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public static bool operator ==(Color a, Color b)
@@ -241,7 +235,7 @@ namespace UnityEngine
     {
         public static float Lerp(float a, float b, float t)
         {
-            return a + (b - a) * Clamp01(t);
+            return a + (b - a) * Clamp(t, 0f, 1f);
         }
 
         public static float Clamp(float value, float min, float max)
@@ -270,11 +264,6 @@ namespace UnityEngine
             return value;
         }
 
-        public static float Clamp01(float value)
-        {
-            return Clamp(value, 0f, 1f);
-        }
-
         // Halves round to the even neighbour, like Math.Round.
         public static int RoundToInt(float f)
         {
@@ -289,26 +278,6 @@ namespace UnityEngine
         public static int Abs(int i)
         {
             return Math.Abs(i);
-        }
-
-        public static float Min(float a, float b)
-        {
-            return a < b ? a : b;
-        }
-
-        public static int Min(int a, int b)
-        {
-            return a < b ? a : b;
-        }
-
-        public static float Max(float a, float b)
-        {
-            return a > b ? a : b;
-        }
-
-        public static int Max(int a, int b)
-        {
-            return a > b ? a : b;
         }
     }
 
