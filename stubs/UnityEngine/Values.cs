@@ -251,19 +251,6 @@ namespace UnityEngine
             return value;
         }
 
-        public static int Clamp(int value, int min, int max)
-        {
-            if (value < min)
-            {
-                return min;
-            }
-            if (value > max)
-            {
-                return max;
-            }
-            return value;
-        }
-
         // Halves round to the even neighbour, like Math.Round.
         public static int RoundToInt(float f)
         {
@@ -273,11 +260,6 @@ namespace UnityEngine
         public static float Abs(float f)
         {
             return Math.Abs(f);
-        }
-
-        public static int Abs(int i)
-        {
-            return Math.Abs(i);
         }
     }
 
