@@ -1085,10 +1085,12 @@ public class GameManager : MonoBehaviour
     private bool CanGoNextZone()
     {
         bool canGo = false;
+        // Past the last difficulty the final entry holds the thresholds, as in GetZone.
+        int difficulty = currentDifficulty > difficultys.Count - 1 ? difficultys.Count - 1 : currentDifficulty;
         // All three must hold: the score and car thresholds of the current difficulty, and the
         // cooldown time set at the last switch.
-        if (score >= difficultys[currentDifficulty].scoreThreshold &&
-            currentRun.totalCarsThisRun >= difficultys[currentDifficulty].carThreshold &&
+        if (score >= difficultys[difficulty].scoreThreshold &&
+            currentRun.totalCarsThisRun >= difficultys[difficulty].carThreshold &&
             Time.timeSinceLevelLoad >= lastZoneSwitchTime)
         {
             // Blocks the next switch until the powerup has had its in-game time plus the cooldown,
@@ -1098,8 +1100,8 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            Debug.Log("CanGoNextZone Is False     Score  :  " + difficultys[currentDifficulty].scoreThreshold + "/" +
-                      score + "   Cars : " + difficultys[currentDifficulty].carThreshold + "/" +
+            Debug.Log("CanGoNextZone Is False     Score  :  " + difficultys[difficulty].scoreThreshold + "/" +
+                      score + "   Cars : " + difficultys[difficulty].carThreshold + "/" +
                       currentRun.totalCarsThisRun + "  Time : " + Time.timeSinceLevelLoad + "/" + lastZoneSwitchTime);
         }
 

@@ -268,7 +268,7 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
-    public void ZonesPastTheLastDifficultyRaiseItsThresholdsUntilRunEnd()
+    public void ZonesPastTheLastDifficultyReadAndRaiseItsThresholdsUntilRunEnd()
     {
         StartRun();
         PowerUpManager.instance.shieldActive = true;
@@ -279,6 +279,17 @@ public class ProgressTests : GameTest
         Assert.Equal((18 + 70, 3000 + 10000f), (last.carThreshold, last.scoreThreshold));
         Assert.Equal(last.presetContainer, Gm.currentPreset.transform.parent.gameObject);
         Assert.Equal("Zone 3", Field<TMPro.TextMeshProUGUI>(Gm, "zoneTextObj").text);
+
+        Gm.score = 3000 + 10000;
+        Gm.currentRun.totalCarsThisRun = 18 + 70;
+        PowerupScript powerup = null;
+        Until(() => (powerup = ZonePowerup()) != null, 20);
+        VehicleScript car = null;
+        Until(() => (car = Object.FindObjectOfType<VehicleScript>()) != null);
+        car.transform.position = powerup.transform.position;
+        Until(() => Gm.currentDifficulty == 3, 5);
+        Assert.Equal((18 + 140, 3000 + 20000f), (last.carThreshold, last.scoreThreshold));
+        Assert.Equal("Zone 4", Field<TMPro.TextMeshProUGUI>(Gm, "zoneTextObj").text);
 
         Gm.RunEnd(false);
         Assert.Equal((18, 3000f), (Gm.difficultys[1].carThreshold, Gm.difficultys[1].scoreThreshold));
