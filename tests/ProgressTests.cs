@@ -85,12 +85,24 @@ public class ProgressTests : GameTest
         Assert.Equal(score, ES2.Load<SaveData>("playerData.es2").highScore);
 
         InterstitialAd ad = Field<InterstitialAd>(AdmobService.instance, "InterstitialAd");
+        BannerView banner = Field<BannerView>(AdmobService.instance, "bannerView");
+        Assert.True(banner.IsShown);
         Gm.RunEnd(true);
+        UiManager.instance.OpenUi((int)UiManager.UIState.Game);
         Assert.True(Gm.GameRunning);
+        Assert.False(banner.IsShown);
         Assert.Equal(0, Gm.score);
         Assert.Equal(0, Gm.currentRun.coinsCollected);
+        Gm.score = 300;
+        Gm.currentRun.coinsCollected = 2;
         Crash();
+        float second = Gm.currentRun.score * 2;
         Until(() => UiManager.instance.currentUI == UiManager.UIState.RunReport, 1);
+        Frames(1.1f);
+        Assert.Equal(second.ToString("F0"), Label("Score").text);
+        Assert.Equal(score.ToString(), Label("Best").text);
+        Assert.Equal("6", Label("CoinAmount").text);
+        Assert.True(banner.IsShown);
         Assert.Equal(0, ad.ShownCount);
         while (Time.timeSinceLevelLoad < 180) Engine.Frame(10);
         Gm.RunEnd(false);

@@ -280,6 +280,10 @@ public class ShopSaveTests : GameTest
             new AnalyticsEvent("EnteredOptions", "EnteredOptions", "True"), new AnalyticsEvent("EnteredShop", "EnteredShop", "True"),
             new AnalyticsEvent("Item_Unlocked", "Item_Name", "Shield")
         }, AnalyticsLog.Events);
+
+        GameScene.PressStart();
+        Engine.Quit();
+        Assert.Equal(new AnalyticsEvent("Session_Runs", "Total_Runs", 1), AnalyticsLog.Events.Last());
     }
 
     [Fact]

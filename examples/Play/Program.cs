@@ -1,5 +1,6 @@
 // The start: does the host's part and no more. Points the data folder, sets the screen, fills the store's
-// catalogue, launches the splash scene, presses Start and plays a run as a simple player, then prints the report.
+// catalogue, launches the splash scene, presses Start and plays a run as a simple player, then prints the report
+// and quits.
 // Usage: dotnet run --project examples/Play [data folder] [--log]
 using System;
 using System.IO;
@@ -59,6 +60,9 @@ public static class Program
         Console.WriteLine("Rank " + player.rank + " goals:");
         foreach (Goal g in RankScript.instance.ranks[player.rank - 1].goals) Console.WriteLine("  [" + (g.alreadyDone ? "x" : " ") + "] " + g.GetDescription());
         Console.WriteLine("Leaderboard posts: " + Social.scores.Count + ", achievements: " + string.Join(", ", Social.achievements.Keys));
+        Engine.Quit();
+        Firebase.Analytics.AnalyticsEvent quit = Firebase.Analytics.AnalyticsLog.Events.Last();
+        Console.WriteLine("On quit: " + quit.Name + " " + quit.Parameter + "=" + quit.Value);
         Console.WriteLine("Script errors: " + Engine.Errors.Count);
         return Engine.Errors.Count == 0 ? 0 : 1;
     }

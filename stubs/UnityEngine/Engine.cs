@@ -135,6 +135,12 @@ namespace UnityEngine
             if (held) Input.keys.Add(key); else Input.keys.Remove(key);
         }
 
+        /// <summary>The app closes: OnApplicationQuit goes to the live behaviours.</summary>
+        public static void Quit()
+        {
+            foreach (MonoBehaviour mb in Behaviours().Where(mb => mb.awoken).ToList()) Call(mb, "OnApplicationQuit");
+        }
+
         /// <summary>A fresh start for the next test, as the engine's domain reload gives: no objects, time at 0,
         /// the scripts' static fields back to their initial values.</summary>
         public static void Reset()
@@ -263,7 +269,8 @@ namespace UnityEngine
         internal static void ActiveChanged(GameObject go, bool nowActive)
         {
             if (loading || go.isPrefab || go.destroyed) return;
-            foreach (GameObject g in Tree(go).Where(g => g.activeSelf).ToList())
+            // The object itself and those of its children that are active themselves.
+            foreach (GameObject g in Tree(go).Where(g => g == go || g.activeSelf).ToList())
                 foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToList())
                 {
                     if (nowActive && g.activeInHierarchy)
