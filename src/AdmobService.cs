@@ -55,6 +55,11 @@ public class AdmobService : MonoBehaviour, GoogleMobileAds.Common.IRewardBasedVi
         InitAdmob();
      }
 
+     void OnDestroy()
+     {
+         RewardBasedVideoAd.Instance.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+     }
+
      
 
      /// <summary>
@@ -91,9 +96,8 @@ public class AdmobService : MonoBehaviour, GoogleMobileAds.Common.IRewardBasedVi
          bannerView = new BannerView(bannerAdId, AdSize.Banner, AdPosition.Bottom);    
 
 
-         // Both fields hold RewardBasedVideoAd.Instance. The reward granted depends on adCode, not
-         // on which field was shown.
-         DoubleCoinsRewardAd.OnAdRewarded += HandleRewardBasedVideoRewarded;
+         // Both fields hold RewardBasedVideoAd.Instance, so the handler is added once. The reward
+         // granted depends on adCode, not on which field was shown.
          RewardAd.OnAdRewarded += HandleRewardBasedVideoRewarded;
          
          GetRewardAd();
@@ -191,7 +195,8 @@ public class AdmobService : MonoBehaviour, GoogleMobileAds.Common.IRewardBasedVi
         }
         else
         {
-            //just load the ad
+            //just load the ad, in place of the one still loading
+            InterstitialAd.Destroy();
             RequestInterstitial();
         }
     }

@@ -26,6 +26,7 @@ public class EventManager : MonoBehaviour {
     [SerializeField] private Animator eventAnim; //animator component holds event flash when countdown reaches 0
     [SerializeField] private AudioClip alarmSound;
     private AudioSource aud;
+    private IEnumerator carSpeedRoutine, droneSpeedRoutine;
 
     [HideInInspector] public bool droneSpeedEventActive;
     [HideInInspector] public bool carSpeedEventActive;
@@ -40,9 +41,14 @@ public class EventManager : MonoBehaviour {
     }
 
     private void Start () {
-        // Static events; every game start clears event state.
+        // Static events, left in OnDestroy; every game start clears event state.
         GameManager.GameStart += ResetEventManager;
         GameManager.GameEnd += GameEnd;
+    }
+
+    private void OnDestroy () {
+        GameManager.GameStart -= ResetEventManager;
+        GameManager.GameEnd -= GameEnd;
     }
 
     public GameEvent GetRandEvent () {
@@ -60,11 +66,15 @@ public class EventManager : MonoBehaviour {
     }
 
     #region Event Calls
-    //to change car speed
+    //to change car speed; a new event replaces the running one's timer
     public void ToggleCarSpeedEvent (bool state = false, float time = 0) {
         if (state) {
             carSpeedEventActive = state;
-            StartCoroutine (CarSpeedRepeater (time));
+            if (carSpeedRoutine != null) {
+                StopCoroutine (carSpeedRoutine);
+            }
+            carSpeedRoutine = CarSpeedRepeater (time);
+            StartCoroutine (carSpeedRoutine);
         } else {
             carSpeedEventActive = state;
         }
@@ -74,11 +84,15 @@ public class EventManager : MonoBehaviour {
         yield return new WaitForSeconds (time);
         ToggleCarSpeedEvent (false, 0);
     }
-    //to change drone speed
+    //to change drone speed; a new event replaces the running one's timer
     public void ToggleDroneSpeedEvent (bool state = false, float time = 0) {
         if (state) {
             droneSpeedEventActive = state;
-            StartCoroutine (DroneSpeedRepeater (time));
+            if (droneSpeedRoutine != null) {
+                StopCoroutine (droneSpeedRoutine);
+            }
+            droneSpeedRoutine = DroneSpeedRepeater (time);
+            StartCoroutine (droneSpeedRoutine);
         } else {
             droneSpeedEventActive = state;
         }

@@ -139,6 +139,7 @@ public class GameManager : MonoBehaviour
     float lastZoneSwitchTime;
     IEnumerator ZoneTransition;
     IEnumerator ZonePowerupSpawn;
+    IEnumerator scoreMultiplierRoutine;
     private bool resetLVL;
 
     [HideInInspector] public List<GameObject> garbageList;
@@ -177,6 +178,11 @@ public class GameManager : MonoBehaviour
         GameEnd += GMGameEnd;
     }
 
+    private void OnDestroy()
+    {
+        GameEnd -= GMGameEnd;
+    }
+
     // Update is called once per frame
     void Update()
     {
@@ -206,8 +212,11 @@ public class GameManager : MonoBehaviour
 
     private void GMGameEnd()
     {
-        StopCoroutine(FireEventRoutine());
-        StopCoroutine("ModifyScoreForTime");
+        StopCoroutine("FireEventRoutine");
+        if (scoreMultiplierRoutine != null)
+        {
+            StopCoroutine(scoreMultiplierRoutine);
+        }
         if (ZonePowerupSpawn != null)
         {
             StopCoroutine(ZonePowerupSpawn);
@@ -234,7 +243,7 @@ public class GameManager : MonoBehaviour
         carMultiplier = carMultiplier == 0 ? 1 : carMultiplier;
         scoreModifier = scoreModifier == 0 ? 1 : scoreModifier;
 
-        Debug.Log("Car Modifier Is : " + scoreModifier + "   Score Modifier : " + scoreModifier);
+        Debug.Log("Car Modifier Is : " + carMultiplier + "   Score Modifier : " + scoreModifier);
 
         float weatherMulti = WeatherManager.instance.currentWeather.scoreModifier == 0
             ? 1
@@ -243,7 +252,7 @@ public class GameManager : MonoBehaviour
         {
             // Score only grows while the run is live, but event, objective and zone checks still
             // run after a crash.
-            float amountToAdd = amount * scoreModifier;
+            float amountToAdd = amount * scoreModifier * weatherMulti * carMultiplier;
 
             score += amountToAdd;
 
@@ -276,7 +285,7 @@ public class GameManager : MonoBehaviour
             // StartGame resets it to 1.
             currentEventMod += em.eventValue;
             em.TotalChance = em.eventChance * em.eventModifier * currentEventMod;
-            StartCoroutine(FireEventRoutine());
+            StartCoroutine("FireEventRoutine");
 
             TutorialManager.instance.EventTutorial();
         }
@@ -363,7 +372,8 @@ public class GameManager : MonoBehaviour
 
     public void ModifyScoreMultiplier(float time, float amount)
     {
-        StartCoroutine(ModifyScoreForTime(time, amount));
+        scoreMultiplierRoutine = ModifyScoreForTime(time, amount);
+        StartCoroutine(scoreMultiplierRoutine);
     }
 
     private IEnumerator ModifyScoreForTime(float time, float amount)
@@ -430,8 +440,8 @@ public class GameManager : MonoBehaviour
         runNum++;
 
         PowerUpManager.instance.isAllowed = true;
-        em.TotalChance = em.eventChance * em.eventModifier * currentEventMod;
         currentEventMod = 1;
+        em.TotalChance = em.eventChance * em.eventModifier * currentEventMod;
 
         AdmobService.instance.GetRewardAd();
 
@@ -1184,8 +1194,6 @@ public class GameManager : MonoBehaviour
 
     public IEnumerator NextDifficultyRoutine(GameObject hittingCar)
     {
-        // Reads the length of the clip currently playing, before the trigger switches state.
-        float transitionTime = transitionAnimator.GetCurrentAnimatorStateInfo(0).length;
         transitionAnimator.SetTrigger("Trigger");
 
         DestroyAllObjects(hittingCar);
@@ -1197,6 +1205,11 @@ public class GameManager : MonoBehaviour
         }
 
         int laneCount1 = lanes.Count;
+
+        // The trigger switches state at the animator's next update, so the transition clip's
+        // length is read a frame later.
+        yield return null;
+        float transitionTime = transitionAnimator.GetCurrentAnimatorStateInfo(0).length;
 
         //Wait for the transition animation
         for (float i = 0; i < transitionTime; i += Time.deltaTime)
@@ -1226,8 +1239,8 @@ public class GameManager : MonoBehaviour
         // removed too, keeping only the car that hit.
         DestroyAllObjects(hittingCar);
 
-        // The add pass replaces every lane's vehicle list with one holding only this car and calls
-        // GoLane on each lane.
+        // The add pass replaces the closest lane's vehicle list with one holding only this car and
+        // calls GoLane on that lane.
         hittingCar.transform.position = GetClosestLanePos(hittingCar, true);
 
         foreach (LaneScript l in lanes)
@@ -1266,24 +1279,27 @@ public class GameManager : MonoBehaviour
     {
         float closestDist = 200;
         Vector3 closestPos = new Vector3();
+        LaneScript closestLane = null;
         foreach (LaneScript l in lanes)
         {
             if (Vector3.Distance(go.transform.position, l.transform.position) < closestDist)
             {
                 closestDist = Vector3.Distance(go.transform.position, l.transform.position);
                 closestPos = l.transform.position;
+                closestLane = l;
             }
+        }
 
-            if (add)
+        if (add && closestLane)
+        {
+            Debug.Log("Trying to add Car to lane");
+            if (go.GetComponent<VehicleScript>() != null)
             {
-                Debug.Log("Trying to add Car to lane");
-                if (go.GetComponent<VehicleScript>() != null)
-                {
-                    l.vehicleList = new List<VehicleScript>();
-                    Debug.Log("Car Should be in lane script");
-                    l.vehicleList.Add(go.GetComponent<VehicleScript>());
-                    l.GoLane();
-                }
+                closestLane.vehicleList = new List<VehicleScript>();
+                Debug.Log("Car Should be in lane script");
+                closestLane.vehicleList.Add(go.GetComponent<VehicleScript>());
+                go.GetComponent<VehicleScript>().ls = closestLane;
+                closestLane.GoLane();
             }
         }
 

@@ -36,6 +36,8 @@ public class LaneScript : MonoBehaviour
     private float boostCooldown;
     private float timeOfLastBoost;
     private float originalSpeed;
+    private IEnumerator laneSpeedRoutine;
+    private float speedBeforeEvent;
     void Start()
     {
         // Held but never read; spawn timing comes from spawnInterval in StartSpawning.
@@ -108,7 +110,14 @@ public class LaneScript : MonoBehaviour
     }
     public void AddLaneSpeed(float amount, float duration)
     {
-        StartCoroutine(AddLaneSpeedRoutine(amount, duration));
+        // A new speed event replaces a running one, from the speed held before that one began.
+        if (laneSpeedRoutine != null)
+        {
+            StopCoroutine(laneSpeedRoutine);
+            carSpeed = speedBeforeEvent;
+        }
+        laneSpeedRoutine = AddLaneSpeedRoutine(amount, duration);
+        StartCoroutine(laneSpeedRoutine);
     }
     /// <summary>
     /// Restores the speed held when the boost began, so a spawn's speed change during the boost is
@@ -116,10 +125,11 @@ public class LaneScript : MonoBehaviour
     /// </summary>
     IEnumerator AddLaneSpeedRoutine(float amount, float duration)
     {
-        float temp = carSpeed;
+        speedBeforeEvent = carSpeed;
         carSpeed += amount;
         yield return new WaitForSeconds(duration);
-        carSpeed = temp;
+        carSpeed = speedBeforeEvent;
+        laneSpeedRoutine = null;
     }
     /// <summary>
     /// Per-run reset: stops any running speed or tap coroutines, restores speed and boost, then
@@ -128,6 +138,7 @@ public class LaneScript : MonoBehaviour
     public void GameStart()
     {
         StopAllCoroutines();
+        laneSpeedRoutine = null;
         carSpeed = originalSpeed;
         boostReady = true;
 
@@ -277,7 +288,7 @@ public class LaneScript : MonoBehaviour
     }
     /// <summary>
     /// Each pass spawns once, waits spawnInterval plus up to 1 s, then starts a fresh copy of
-    /// itself rather than looping.
+    /// itself rather than looping; Spawner holds the running copy for StopSpawning.
     /// </summary>
     IEnumerator StartSpawning()
     {
@@ -295,22 +306,24 @@ public class LaneScript : MonoBehaviour
 
         }
         yield return new WaitForSeconds(spawnInterval + Random.Range(0f, 1f));
-        StartCoroutine(StartSpawning());
+        Spawner = StartSpawning();
+        StartCoroutine(Spawner);
     }
     /// <summary>
     /// Finds the lane end that cars enter from, using the children of the first child: the lowest
-    /// for UP, the highest for DOWN. The trigger offset is added to this later.
+    /// for UP, the highest for DOWN. The trigger offset is added to this later. Heights are
+    /// compared with the first child's height added, as pos holds them until the end.
     /// </summary>
     Vector3 GetPosition()
     {
 
-        Vector3 pos = transform.position;
+        Vector3 pos = transform.position + new Vector3(0, transform.GetChild(0).position.y, 0f);
 
         if(direction == Direction.UP)
         {
             for (int i = 0; i < transform.GetChild(0).childCount; i++)
             {
-                if (transform.GetChild(0).GetChild(i).transform.position.y < pos.y)
+                if (transform.GetChild(0).GetChild(i).transform.position.y + transform.GetChild(0).transform.position.y < pos.y)
                     pos.y = transform.GetChild(0).GetChild(i).transform.position.y + transform.GetChild(0).transform.position.y;
             }
         }
@@ -318,7 +331,7 @@ public class LaneScript : MonoBehaviour
         {
             for (int i = 0; i < transform.GetChild(0).childCount; i++)
             {
-                if (transform.GetChild(0).GetChild(i).transform.position.y > pos.y)
+                if (transform.GetChild(0).GetChild(i).transform.position.y + transform.GetChild(0).transform.position.y > pos.y)
                     pos.y = transform.GetChild(0).GetChild(i).transform.position.y + transform.GetChild(0).transform.position.y;
             }
         }
@@ -372,7 +385,10 @@ public class LaneScript : MonoBehaviour
     }
     public void StopSpawning()
     {
-        StopCoroutine(StartSpawning());
+        if (Spawner != null)
+        {
+            StopCoroutine(Spawner);
+        }
     }
 
     /// <summary>

@@ -17,6 +17,12 @@ public class MusicManager : MonoBehaviour
         GameManager.GameEnd += LoseScreenMusic;
     }
 
+    void OnDestroy()
+    {
+        GameManager.GameStart -= RetryMusic;
+        GameManager.GameEnd -= LoseScreenMusic;
+    }
+
     // Update is called once per frame
     void Update()
     {

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -37,13 +36,8 @@ public class PlayerScript : MonoBehaviour
 
     private void Start()
     {
-        // Puts back the powerup unlocks and levels that UiManager.Save stored, entry by entry.
-        List<PowerupInfo> powerups = PowerUpManager.instance.allPowerups;
-        for (int i = 0; i < powerups.Count && i < playerData.powerupSave.Count; i++)
-        {
-            powerups[i].lvl = playerData.powerupSave[i];
-            powerups[i].available = playerData.powerupBool[i];
-        }
+        // Puts back the powerup unlocks and levels that UiManager.Save stored.
+        PowerUpManager.instance.SyncPlayerPowerupInfo();
     }
 
     public void CreateNewProfile()

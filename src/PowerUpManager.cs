@@ -67,6 +67,7 @@ public class PowerUpManager : MonoBehaviour
 	private			GameManager gm;
 
 	private			float	randomFloat;
+	private			IEnumerator shieldRoutine;
 	[HideInInspector]
 	public			Vector3 nextZoneVector3;
 
@@ -95,22 +96,21 @@ public class PowerUpManager : MonoBehaviour
 		GameManager.GameEnd		+= StopSpawner;
 	}
 
+	private void OnDestroy ()
+	{
+		GameManager.GameStart	-= GameStart;
+		GameManager.GameEnd		-= StopSpawner;
+	}
+
 	public void SyncPlayerPowerupInfo()
 	{
-		// This reads from instance, which is normally this same object, so each entry ends up
-		// matched against itself.
-		List<PowerupInfo> playerKnownPowerups	= instance.allPowerups;
+		// The save holds each entry's level and unlock by index, as UiManager.Save stores them.
+		SaveData playerKnownPowerups	= PlayerScript.instance.playerData;
 
-		for (int i = 0; i < playerKnownPowerups.Count; i++)
+		for (int i = 0; i < playerKnownPowerups.powerupSave.Count && i < allPowerups.Count; i++)
 		{
-			for (int j = 0; j < allPowerups.Count; j++)
-			{
-				if (playerKnownPowerups[i].Title == allPowerups[j].Title)
-				{
-					allPowerups[j].lvl			= playerKnownPowerups[i].lvl;
-					allPowerups[j].available	= playerKnownPowerups[i].available;
-				}
-			}
+			allPowerups[i].lvl			= playerKnownPowerups.powerupSave[i];
+			allPowerups[i].available	= playerKnownPowerups.powerupBool[i];
 		}
 	}
 
@@ -233,16 +233,12 @@ public class PowerUpManager : MonoBehaviour
 	public IEnumerator SpawnPowerupEnum ()
 	{
 
-		float t = 0;
-
 		//There is a powerupDelay to get a powerup later if you didnt pick it up.
-		while (t < powerupDelay)
+		while (powerupDelay > 0)
 		{
-			// powerupDelay shrinks while t grows, so a delay of 6 ends after about 3 seconds, when
-			// the two values meet.
+			// The delay is used up as it passes, so a delay of 6 ends after 6 seconds.
 			powerupDelay -= Time.deltaTime;
 			yield return null;
-			t += Time.deltaTime;
 		}
 
 		//When done where is another delay, which is the normal spawn time after a powerup spawned
@@ -445,14 +441,17 @@ public class PowerUpManager : MonoBehaviour
 
 		if (state)
 		{
-			// A new enumerator does not stop the running timer, so picking up another shield
-			// starts a second countdown next to the first.
-			StopCoroutine(ShieldCounter());
-			StartCoroutine(ShieldCounter());
+			// Another shield restarts the countdown in place of the running one.
+			if (shieldRoutine != null)
+			{
+				StopCoroutine(shieldRoutine);
+			}
+			shieldRoutine	= ShieldCounter();
+			StartCoroutine(shieldRoutine);
 		}
-		if (!state)
+		if (!state && shieldRoutine != null)
 		{
-			StopCoroutine(ShieldCounter());
+			StopCoroutine(shieldRoutine);
 		}
 	}
 
@@ -468,8 +467,7 @@ public class PowerUpManager : MonoBehaviour
 		float t = 0;
 		while (t < shieldDuration)
 		{
-			// The fade is measured against the multiplier duration, not the shield duration.
-			carAlpha				= (scoreMultDuration - t) / scoreMultDuration;
+			carAlpha				= (shieldDuration - t) / shieldDuration;
 
 			shieldRemainingTime	= (shieldDuration - t) / shieldDuration;
 			yield return 0;

@@ -40,7 +40,7 @@ public class PowerupScript : MonoBehaviour
 	public AudioSource aud;
 
 	/// <summary>
-	/// Enum order does not match the ids used for lookups: shield is 1, multiplier 3, coin 4.
+	/// Enum order does not match the ids used for lookups: shield is 1, spare tire 2, multiplier 3, coin 4.
 	/// </summary>
 	public enum Powerup {
 		SHIELD,
@@ -61,6 +61,7 @@ public class PowerupScript : MonoBehaviour
 				timeAlive = pm.GetDurationById(1);
 				break;
 			case Powerup.SPARETIRE:
+				timeAlive	= pm.GetDurationById(2);
 				break;
 			case Powerup.SCOREMULTIPLIER2X:
 				timeAlive	= pm.GetDurationById(3);
@@ -79,8 +80,7 @@ public class PowerupScript : MonoBehaviour
 		}
 
 		StartCoroutine(StartTimer());
-		// The object is destroyed after its level duration; a timeAlive of 0, as for SPARETIRE,
-		// removes it right away.
+		// The object is destroyed after its level duration; a timeAlive of 0 removes it right away.
 		Destroy(gameObject, timeAlive);
 	}
 
@@ -88,9 +88,8 @@ public class PowerupScript : MonoBehaviour
 	{
 		PowerUpManager pm	= PowerUpManager.instance;
 
-		// Instantiating new GameObject() leaves the template object in the scene as well as the
-		// clone.
-		timerGo					= Instantiate(new GameObject(), UiManager.instance.transform);
+		timerGo					= new GameObject();
+		timerGo.transform.SetParent(UiManager.instance.transform, false);
 		GameManager.instance.garbageList.Add(timerGo);
 		timerGo.name			= "timerGoForpowerup";
 		timerGo.AddComponent<RectTransform>();
@@ -122,7 +121,7 @@ public class PowerupScript : MonoBehaviour
 		{
             // A separate object carries the sound so it keeps playing after this powerup is
             // destroyed.
-            GameObject go				= Instantiate(new GameObject());
+            GameObject go				= new GameObject();
             go.name						= "poweruppickupSound";
             go.AddComponent<AudioSource>();
             AudioSource aud				= go.GetComponent<AudioSource>();
@@ -184,9 +183,8 @@ public class PowerupScript : MonoBehaviour
 			fn.GetComponent<RectTransform>().localScale	= Vector3.one;
 			fn.GetComponentInChildren<Text>().text		= coinValue.ToString();
 			fn.GetComponentInChildren<Text>().color		= Color.yellow;
-			// Uses the number of clips currently playing as the delay in seconds, not the length
-			// of a clip.
-			Destroy(fn, fn.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0).Length);
+			// Lives for the length of the clip playing on layer 0.
+			Destroy(fn, fn.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0)[0].clip.length);
 		}
 	}
 

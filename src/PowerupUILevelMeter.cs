@@ -30,7 +30,7 @@ public class PowerupUILevelMeter : MonoBehaviour
     {
         // Each child of this transform is one block, and the block's first child is its lit fill.
         // If that fill is already active, nothing happens and counter stays put.
-        if (counter <= blockGos.Count && !transform.GetChild(counter).GetChild(0).gameObject.activeInHierarchy)
+        if (counter < blockGos.Count && !transform.GetChild(counter).GetChild(0).gameObject.activeInHierarchy)
         {
             Debug.Log("Block Activated");
             transform.GetChild(counter).GetChild(0).gameObject.SetActive(true);

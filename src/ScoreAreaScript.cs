@@ -20,12 +20,11 @@ public class ScoreAreaScript : MonoBehaviour
 		// ends its route.
 		if (collision.CompareTag("Car"))
 		{
-			// The last argument is always 1 for this area.
 			GameManager.instance.AddScore(
 				collision.GetComponent<VehicleScript>().value,
 				collision.GetComponent<BoxCollider2D>().size.y,
 				collision.GetComponent<VehicleScript>().speed,
-				1
+				collision.GetComponent<VehicleScript>().carMultiplier
 				);
 
 			collision.GetComponent<VehicleScript>().RouteFinished();

@@ -99,9 +99,9 @@ public class Spawner : MonoBehaviour
 			if (otherSpawner.lastSpawned)
 			{
 				// Rerolls until the point differs from this spawner's last one and from the other
-				// spawner's last height. A single point, or points all at that height, keep this
-				// loop going forever.
-				while (lastSpawned == spawnPoints[randomInt] || otherSpawner.lastSpawned.transform.position.y == spawnPoints[randomInt].transform.position.y)
+				// spawner's last height, as long as such a point exists; else the first draw stays.
+				bool anyFree = spawnPoints.Any(p => p != lastSpawned && p.transform.position.y != otherSpawner.lastSpawned.transform.position.y);
+				while (anyFree && (lastSpawned == spawnPoints[randomInt] || otherSpawner.lastSpawned.transform.position.y == spawnPoints[randomInt].transform.position.y))
 				{
 					randomInt = Random.Range(0, spawnPoints.Count);
 

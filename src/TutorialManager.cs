@@ -63,8 +63,10 @@ public class TutorialManager : MonoBehaviour
         }
 
         // From here the game is frozen until a tutorial routine sets timeScale back to 1; this
-        // coroutine ending does not restore it.
-        Time.timeScale = 0;
+        // coroutine ending does not restore it. A hint already dismissed in this frame has set it
+        // back to 1, and then it stays.
+        if (Time.timeScale != 1)
+            Time.timeScale = 0;
 
         // Input.GetMouseButtonDown stays true for the whole frame, so the calling routine's own
         // click wait in the same frame can also pass on this click.

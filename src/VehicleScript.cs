@@ -42,6 +42,7 @@ public class VehicleScript : MonoBehaviour {
     TutorialManager tm;
     AudioSource aud;
     bool routeFinished = false;
+    bool isBoosting = false;
     private void Start() {
         // Unsubscribed in OnDestroy, because the static event would otherwise keep calling this
         // car after it is destroyed.
@@ -167,7 +168,7 @@ public class VehicleScript : MonoBehaviour {
             // scoreModifier 1.5 displays 150.
             go.GetComponentInChildren<Text>().text = (value * gm.scoreModifier).ToString();
             // The text's lifetime equals the length of the first clip playing on layer 0.
-            Destroy(go, go.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0).Length);
+            Destroy(go, go.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0)[0].clip.length);
 
         }
     }
@@ -306,6 +307,12 @@ public class VehicleScript : MonoBehaviour {
         GameManager.instance.currentRun.didBoostInZone = true;
         boostFxGo.GetComponent<ParticleSystem>().Play();
         Debug.Log("Boosting Car");
+        // A boost while one is running keeps that one, so the speed and ramp saved below are
+        // never the boosted ones.
+        if (isBoosting) {
+            yield break;
+        }
+        isBoosting = true;
         float tempSpeed = speed;
         // With maxSpeedTime at 0, any ramp started during the boost ends at full speed right away.
         float maxSpeedTemp = maxSpeedTime;
@@ -317,6 +324,7 @@ public class VehicleScript : MonoBehaviour {
         speed = tempSpeed;
         boostFxGo.GetComponent<ParticleSystem>().Stop();
         maxSpeedTime = maxSpeedTemp;
+        isBoosting = false;
     }
 
     private void GameEnd() {

@@ -77,6 +77,7 @@ public class WeatherManager : MonoBehaviour {
             yield return null;
             t += Time.deltaTime;
         }
+        sr.color = new Color(sr.color.r, sr.color.g, sr.color.b, 1);
     }
     private IEnumerator HideGraphics(SpriteRenderer sr) {
         float t = 0;
@@ -89,6 +90,7 @@ public class WeatherManager : MonoBehaviour {
             yield return null;
             t += Time.deltaTime;
         }
+        sr.color = new Color(sr.color.r, sr.color.g, sr.color.b, 0);
     }
     /// <summary>
     /// This calls RandomWeather, which starts another counter, so the draws form an endless chain.

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
@@ -33,5 +34,19 @@ public class LaunchTests : GameTest
         Assert.True(Field<InterstitialAd>(AdmobService.instance, "InterstitialAd").IsLoaded());
         Assert.Equal("gold1 price", IAPManager.instance.gold1Text.text);
         Assert.Equal("gold3 price", IAPManager.instance.gold3Text.text);
+    }
+
+    [Fact]
+    public void AReloadedGameSceneLeavesNoHandlerOfItsOldObjectsOnTheGameEvents()
+    {
+        Launch();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(1);
+        Engine.Frame(Dt);
+
+        foreach (string name in new[] { "GameStart", "GameEnd" })
+        {
+            var handlers = (GameManager.GameEvent)typeof(GameManager).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.All(handlers.GetInvocationList(), h => Assert.True((Object)h.Target != null, h.Method.DeclaringType + "." + h.Method.Name));
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -49,6 +50,7 @@ public class RunTests : GameTest
         VehicleScript car = Car();
         LaneScript lane = car.ls;
         Gm.scoreModifier = 1.5f;
+        Field<GameObject>(car, "floatingNumberPrefab").GetComponent<Animator>().clipLengths[0] = 2.5f;
         Score(car);
 
         Assert.Equal(150, Gm.score);
@@ -61,6 +63,16 @@ public class RunTests : GameTest
         Assert.True(car != null);
         Frames(0.2f);
         Assert.True(car == null);
+        Assert.Contains(Find<Canvas>("WorldCanvas").GetComponentsInChildren<Text>(), t => t.text == "150");
+        Frames(0.5f);
+        Assert.DoesNotContain(Find<Canvas>("WorldCanvas").GetComponentsInChildren<Text>(), t => t.text == "150");
+
+        // The weather's and the car's own multipliers scale the score too.
+        WeatherManager.instance.currentWeather.scoreModifier = 2;
+        VehicleScript next = Car();
+        next.carMultiplier = 3;
+        Score(next);
+        Assert.Equal(150 + 100 * 1.5f * 2 * 3, Gm.score);
     }
 
     // J4
@@ -191,6 +203,39 @@ public class RunTests : GameTest
         Assert.Equal(2 * car.value, scored);
     }
 
+    [Fact]
+    public void ASecondShieldRestartsTheShieldTime()
+    {
+        StartRun();
+        Drop(1).transform.position = Car().transform.position;
+        Engine.Frame(Dt);
+        Frames(2);
+        Drop(1).transform.position = Car().transform.position;
+        Engine.Frame(Dt);
+        Frames(3);
+
+        Assert.True(PowerUpManager.instance.shieldActive);
+        Frames(1.2f);
+        Assert.False(PowerUpManager.instance.shieldActive);
+    }
+
+    [Fact]
+    public void ASpareTireStaysForItsLevelsDurationAndCanBeTaken()
+    {
+        StartRun();
+        PowerUpManager.instance.shieldActive = true;
+        PowerUpManager.instance.allPowerups.Add(new PowerupInfo { Title = "SpareTire", id = 2, levelInfo = new List<PowerupLevel> { new PowerupLevel { duration = 3 } } });
+        GameObject go = Object.Instantiate(PowerUpManager.instance.GetPowerupById(1).go, Gm.lanes[0].transform);
+        go.transform.position = new Vector3(10, 0, 0);
+        go.GetComponent<PowerupScript>().powerupType = PowerupScript.Powerup.SPARETIRE;
+        Frames(2);
+
+        Assert.True(go != null);
+        go.transform.position = Car().transform.position;
+        Engine.Frame(Dt);
+        Assert.Equal(1, PowerUpManager.instance.spareTires);
+    }
+
     // J8
     [Fact]
     public void ScoringRaisesTheEventChanceAndAnEventFiresTwoSecondsAfterTheAlarm()
@@ -288,6 +333,20 @@ public class RunTests : GameTest
         Assert.False(GameScene.KeepPlaying.activeSelf);
         Assert.Equal(UIState.RunReport, UiManager.instance.currentUI);
         Assert.Equal(coins + 5, Save.currency);
+    }
+
+    [Fact]
+    public void SpawnersWithTwoPointsSpawnWhenNoPointIsFreeOfBothLastSpawns()
+    {
+        StartRun();
+        List<Spawner> spawners = SpawnManager.instance.spawnerList;
+        foreach (Spawner s in spawners) Field<List<GameObject>>(s, "spawnPoints").RemoveAt(2);
+        int before = Gm.scoreables.Count;
+        // Left, right (at the other height), then left again with both its points taken.
+        Task spawns = Task.Run(() => { for (int i = 0; i < 3; i++) spawners[i % 2].SpawnScoreable(); });
+
+        Assert.True(spawns.Wait(5000), "spawning hung");
+        Assert.Equal(before + 3, Gm.scoreables.Count);
     }
 
     [Fact]

@@ -35,5 +35,11 @@ namespace GoogleMobileAds.Api
             ShownCount++;
             UnityEngine.Debug.Log("[ads] interstitial shown " + AdUnitId);
         }
+
+        public void Destroy()
+        {
+            Loaded = false;
+            UnityEngine.Debug.Log("[ads] interstitial destroyed " + AdUnitId);
+        }
     }
 }

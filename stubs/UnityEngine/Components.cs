@@ -42,6 +42,11 @@ namespace UnityEngine
 
     public struct AnimatorClipInfo
     {
+        public AnimationClip clip;
+    }
+
+    public class AnimationClip : Object
+    {
         public float length;
     }
 
@@ -66,7 +71,7 @@ namespace UnityEngine
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
-            return clipLengths.Select(l => new AnimatorClipInfo { length = l }).ToArray();
+            return clipLengths.Select(l => new AnimatorClipInfo { clip = new AnimationClip { length = l } }).ToArray();
         }
     }
 

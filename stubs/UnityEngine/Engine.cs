@@ -519,6 +519,16 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>Starts the named IEnumerator method of the behaviour; StopCoroutine(string) stops it by that name.</summary>
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, string methodName)
+        {
+            MethodInfo m = mb.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            var routine = (IEnumerator)m.Invoke(mb, null);
+            Coroutine c = StartCoroutine(mb, routine);
+            if (c != null) c.methodName = methodName;
+            return c;
+        }
+
         internal static void StopCoroutines(MonoBehaviour mb, Func<Coroutine, bool> match)
         {
             foreach (Coroutine c in coroutines.Where(c => c.owner == (object)mb && match(c)).ToList())
