@@ -237,8 +237,6 @@ public class AdmobService : MonoBehaviour, GoogleMobileAds.Common.IRewardBasedVi
     //Event for getting Rewarded , and giving reward
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
     {
-        string type = args.Type;
-        double amount = args.Amount;
         UiManager.instance.DebugMsg(adCode.ToString());
 
         // adCode must be set before the ad is shown. 1 grants a continue, 2 grants doubled coins,

@@ -1204,8 +1204,6 @@ public class GameManager : MonoBehaviour
             l.isReady = false;
         }
 
-        int laneCount1 = lanes.Count;
-
         // The trigger switches state at the animator's next update, so the transition clip's
         // length is read a frame later.
         yield return null;
@@ -1226,8 +1224,6 @@ public class GameManager : MonoBehaviour
             DeclareZone(currentDifficulty + 1);
         }
 
-
-        int laneCount2 = lanes.Count;
 
         yield return null;
         

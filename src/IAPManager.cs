@@ -53,8 +53,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
         Product product = m_StoreController.products.WithID(productId);
 
-        var price = product.metadata.localizedPriceString;
-        return price;
+        return product.metadata.localizedPriceString;
     }
 
     public void InitializePurchasing()

@@ -216,8 +216,6 @@ public class PowerUpManager : MonoBehaviour
 
 				GameObject go		= Instantiate(randomInfo.go, gm.lanes[randomLaneIndex].transform);
 				go.transform.position	= pos;
-
-				var pickup = go.GetComponent<PowerupScript>();
 			}
 			else
 			{
@@ -256,8 +254,6 @@ public class PowerUpManager : MonoBehaviour
             {
                 GameObject go = Instantiate(randomInfo.go, gm.lanes[randomLaneIndex].transform);
                 go.transform.position = pos;
-
-                var pickup = go.GetComponent<PowerupScript>();
             }
         }
 
@@ -275,7 +271,6 @@ public class PowerUpManager : MonoBehaviour
 		GameObject go		= Instantiate(nextZonePowerupGo);
 		go.transform.position	= nextZoneVector3;
 
-		PowerupScript pc		= go.GetComponent<PowerupScript>();
 		gm.garbageList.Add(go);
 	}
 
@@ -425,8 +420,6 @@ public class PowerUpManager : MonoBehaviour
 	public void CarShielding (bool state)
 	{
 		shieldActive		= state;
-
-		List<VehicleScript> vpList	= new List<VehicleScript>();
 
 		for (int i = 0; i < gm.lanes.Count; i++)
 		{

@@ -86,8 +86,6 @@ public class PowerupScript : MonoBehaviour
 
 	public IEnumerator StartTimer ()
 	{
-		PowerUpManager pm	= PowerUpManager.instance;
-
 		timerGo					= new GameObject();
 		timerGo.transform.SetParent(UiManager.instance.transform, false);
 		GameManager.instance.garbageList.Add(timerGo);

@@ -216,7 +216,6 @@ public class VehicleScript : MonoBehaviour {
     }
     private IEnumerator Accelerate() {
         AudioSource aud = GetComponent<AudioSource>();
-        float audVol = aud.volume;
         isMaxSpeed = false;
         isBraking = false;
         if (brakeRoutine != null) {
@@ -261,8 +260,6 @@ public class VehicleScript : MonoBehaviour {
     /// MoveTowardsDirection restarts the ramp from zero.
     /// </summary>
     public IEnumerator BrakeCoroutine() {
-        AudioSource aud = GetComponent<AudioSource>();
-        float audVol = aud.volume;
         isMaxSpeed = false;
         isAccelerating = false;
 

@@ -47,7 +47,7 @@ namespace GoogleMobileAds.Api
             UnityEngine.Debug.Log("[ads] rewarded video shown " + AdUnitId);
             if (OnAdRewarded != null)
             {
-                OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
+                OnAdRewarded(this, new Reward());
             }
         }
     }
