@@ -105,12 +105,12 @@ public class PowerUpManager : MonoBehaviour
 	public void SyncPlayerPowerupInfo()
 	{
 		// The save holds each entry's level and unlock by index, as UiManager.Save stores them.
-		SaveData playerKnownPowerups	= PlayerScript.instance.playerData;
+		SaveData data	= PlayerScript.instance.playerData;
 
-		for (int i = 0; i < playerKnownPowerups.powerupSave.Count && i < allPowerups.Count; i++)
+		for (int i = 0; i < data.powerupSave.Count && i < allPowerups.Count; i++)
 		{
-			allPowerups[i].lvl			= playerKnownPowerups.powerupSave[i];
-			allPowerups[i].available	= playerKnownPowerups.powerupBool[i];
+			allPowerups[i].lvl			= data.powerupSave[i];
+			allPowerups[i].available	= data.powerupBool[i];
 		}
 	}
 
@@ -212,9 +212,9 @@ public class PowerUpManager : MonoBehaviour
 				// The integer Random.Range excludes the top value, so y is a whole number from -4
 				// to 3.
 				Vector2 pos				= new Vector2(gm.lanes[randomLaneIndex].transform.position.x, Random.Range(-4, 4));
-				PowerupInfo randomInfo	= GetPowerupById(4);
+				PowerupInfo coinInfo	= GetPowerupById(4);
 
-				GameObject go		= Instantiate(randomInfo.go, gm.lanes[randomLaneIndex].transform);
+				GameObject go		= Instantiate(coinInfo.go, gm.lanes[randomLaneIndex].transform);
 				go.transform.position	= pos;
 			}
 			else
@@ -325,11 +325,11 @@ public class PowerUpManager : MonoBehaviour
 				// exists, so the loop ends.
 				while (pInfo == null)
 				{
-					int randomInfo = Random.Range(0, allPowerups.Count);
+					int randomIndex = Random.Range(0, allPowerups.Count);
 
-					if (allPowerups[randomInfo].available)
+					if (allPowerups[randomIndex].available)
 					{
-						pInfo = allPowerups[randomInfo];
+						pInfo = allPowerups[randomIndex];
 					}
 				}
 			}
@@ -369,11 +369,11 @@ public class PowerUpManager : MonoBehaviour
 			{
 				while (pInfo == null)
 				{
-					int randomInfo = Random.Range(0, allPowerups.Count);
+					int randomIndex = Random.Range(0, allPowerups.Count);
 
-					if (allPowerups[randomInfo].available && allPowerups[randomInfo].Title != GetPowerupById(4).Title)
+					if (allPowerups[randomIndex].available && allPowerups[randomIndex].Title != GetPowerupById(4).Title)
 					{
-						pInfo = allPowerups[randomInfo];
+						pInfo = allPowerups[randomIndex];
 					}
 				}
 			}

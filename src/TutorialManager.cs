@@ -197,15 +197,15 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     bool CheckForDrones()
     {
-        var temp = false;
+        var droneFound = false;
         foreach (ObstacleScript obstacle in FindObjectsOfType<ObstacleScript>())
         {
             if (obstacle != null)
             {
-                temp = true;
+                droneFound = true;
             }
         }
-        return temp;
+        return droneFound;
     }
 
     void DronePointerTutorial()
