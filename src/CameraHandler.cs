@@ -13,6 +13,6 @@ public class CameraHandler : MonoBehaviour {
         // Width is fixed and height follows the aspect, e.g. 640 / 1080 * 1920 rounds to 1138.
         int height = Mathf.RoundToInt ((float) targetWidth / Screen.width * Screen.height);
         // 1138 / 100 / 2 gives an orthographic size of 5.69.
-        Camera.main.orthographicSize = (((float) height / pixelsToUnits) / 2);
+        Camera.main.orthographicSize = ((height / pixelsToUnits) / 2);
     }
 }

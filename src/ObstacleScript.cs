@@ -43,7 +43,7 @@ public class ObstacleScript : MonoBehaviour
         // obstacles are not called.
         GameManager.GameEnd += GameEnd;
 
-        rightSide = transform.position.x > 0 ? true : false;
+        rightSide = transform.position.x > 0;
 
         tm = TutorialManager.instance;
         sr = GetComponentInChildren<SpriteRenderer>();

@@ -194,7 +194,7 @@ public class PowerUpManager : MonoBehaviour
 
 		// A missing key returns 0, so coins wait an extra 4 seconds until the boost tutorial flag
 		// is set.
-		bool firstRun = PlayerPrefs.GetInt("BoostTut") == 0 ? true : false;
+		bool firstRun = PlayerPrefs.GetInt("BoostTut") == 0;
 
 		if (firstRun)
 		{

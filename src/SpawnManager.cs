@@ -32,7 +32,7 @@ public class SpawnManager : MonoBehaviour {
     public IEnumerator SpawnObstacle() {
         // A missing LaneTut key reads as 0, so until it is set each pass spawns nothing and only
         // waits 6 s.
-        var firstRun = PlayerPrefs.GetInt("LaneTut") == 0 ? true : false;
+        var firstRun = PlayerPrefs.GetInt("LaneTut") == 0;
         if (!firstRun) {
             // During a drone speed event, drones use modifiedSpeed.
             if (em.droneSpeedEventActive) {
