@@ -167,15 +167,12 @@ namespace UnityEngine
         {
             inFrame = true;
             Time.Advance(dt);
+            // Objects made or shown since the last frame start before the physics and mouse messages (as in the
+            // engine's fixed step), and those made by these messages before Update.
+            StartPending();
             Triggers();
             Pointer();
-            List<MonoBehaviour> toStart;
-            while ((toStart = Behaviours().Where(mb => mb.awoken && !mb.started && mb.isActiveAndEnabled).ToList()).Count > 0)
-                foreach (MonoBehaviour mb in toStart)
-                {
-                    mb.started = true;
-                    Call(mb, "Start");
-                }
+            StartPending();
             foreach (MonoBehaviour mb in Behaviours().Where(mb => mb.started).ToList())
                 if (!mb.destroyed && mb.isActiveAndEnabled) Call(mb, "Update");
             foreach (var inv in invokes.Where(i => i.at <= Time.time).ToList())
@@ -202,6 +199,17 @@ namespace UnityEngine
                 pendingScene = null;
                 Load(index);
             }
+        }
+
+        static void StartPending()
+        {
+            List<MonoBehaviour> toStart;
+            while ((toStart = Behaviours().Where(mb => mb.awoken && !mb.started && mb.isActiveAndEnabled).ToList()).Count > 0)
+                foreach (MonoBehaviour mb in toStart)
+                {
+                    mb.started = true;
+                    Call(mb, "Start");
+                }
         }
 
         internal static int NextId() { return ++lastId; }
