@@ -43,7 +43,8 @@ public static class Program
             played += Dt;
             if (GameScene.KeepPlaying.activeSelf) gm.ShowRunReport();
             if (GameScene.ContinueButton.activeSelf) gm.ForceRunReport();
-            if (played >= nextTap && gm.GameRunning)
+            // Taps while the run goes on, and while a hint holds play frozen until a click.
+            if (played >= nextTap && (gm.GameRunning || Time.timeScale == 0))
             {
                 nextTap = played + 1;
                 LaneScript lane = gm.lanes.FirstOrDefault(l => l.vehicleList.Count > 0) ?? gm.lanes[0];
